@@ -112,8 +112,9 @@ public static class FontInstaller
                 File.Delete(fontFolder);
             }
         }
-        catch
+        catch (Exception ex)
         {
+            throw new Exception("Failed to uninstall font '" + fontFileName + "'.", ex);
         }
     }
 
