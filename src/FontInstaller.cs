@@ -28,8 +28,7 @@ public static class FontInstaller
         if (!File.Exists(sourceFontPath))
             throw new FileNotFoundException("Font file not found.", sourceFontPath);
 
-        // Despite the name, this is the full path of the font file inside the Fonts folder.
-        string fontFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Fonts),
+        string installedFontPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Fonts),
             Path.GetFileName(sourceFontPath));
 
         try
@@ -37,36 +36,36 @@ public static class FontInstaller
             UpdateLog("Checking existing font", installPath);
 
             // Remove old version if it exists
-            if (File.Exists(fontFolder))
+            if (File.Exists(installedFontPath))
             {
                 UpdateLog("Existing font file found", installPath);
 
                 try
                 {
                     // A loaded font can keep its file in use, so it is unloaded before the delete.
-                    RemoveFontResource(fontFolder);
+                    RemoveFontResource(installedFontPath);
                     UpdateLog("RemoveFontResource completed", installPath);
                 }
                 catch { UpdateLog("Remove font resource incompleted", installPath); } // In case it's already removed
 
-                File.Delete(fontFolder);
+                File.Delete(installedFontPath);
                 UpdateLog("File.Delete completed", installPath);
             }
 
             UpdateLog("Copying font", installPath);
-            File.Copy(sourceFontPath, fontFolder, true);
+            File.Copy(sourceFontPath, installedFontPath, true);
             UpdateLog("File.Copy completed", installPath);
 
             // Load font into Windows
             UpdateLog("Calling AddFontResource", installPath);
-            int result = AddFontResource(fontFolder);
+            int result = AddFontResource(installedFontPath);
             UpdateLog($"AddFontResource result = {result}", installPath);
 
             // Write registry entry
             UpdateLog("Writing registry", installPath);
             // AddFontResource returns the number of fonts loaded, so 0 means none were, and no
             // registry value is written.
-            if (result == 0) throw new Exception("Failed to register font: " + fontFolder);
+            if (result == 0) throw new Exception("Failed to register font: " + installedFontPath);
 
             using (var key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Windows NT\CurrentVersion\Fonts", writable: true))
             {
@@ -77,7 +76,7 @@ public static class FontInstaller
                 }
                 // The value holds only the file name, relative to the Fonts folder, and replaces
                 // any value of the same name.
-                key.SetValue(fontRegistryName, Path.GetFileName(fontFolder), RegistryValueKind.String);
+                key.SetValue(fontRegistryName, Path.GetFileName(installedFontPath), RegistryValueKind.String);
                 UpdateLog("Registry updated", installPath);
             }
         }
@@ -90,17 +89,17 @@ public static class FontInstaller
 
     public static void UninstallFont(string fontFileName, string fontRegistryName)
     {
-        string fontFolder = Path.Combine(
+        string installedFontPath = Path.Combine(
             Environment.GetFolderPath(Environment.SpecialFolder.Fonts),
             fontFileName);
 
         try
         {
             // With no file present, the registry value is left as it is.
-            if (File.Exists(fontFolder))
+            if (File.Exists(installedFontPath))
             {
                 // Remove from memory
-                RemoveFontResource(fontFolder);
+                RemoveFontResource(installedFontPath);
 
                 // Remove registry entry
                 using (var key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Windows NT\CurrentVersion\Fonts", true))
@@ -109,7 +108,7 @@ public static class FontInstaller
                 }
 
                 // Delete file
-                File.Delete(fontFolder);
+                File.Delete(installedFontPath);
             }
         }
         catch (Exception ex)
